@@ -73,7 +73,7 @@ namespace Zentevo.Tools.CCrryyppttoo
 
         private static bool __IsEncrypted(string filename)
         {
-            if (!File.Exists(filename)) return false;
+            if (!System.IO.File.Exists(filename)) return false;
 
             try
             {

@@ -38,7 +38,7 @@ namespace Zentevo.Tools.PDA
             string s = sr.ReadLine();
             sr.Close();
 
-            File.Delete("\\Windows\\Zentevo4cf.clp");
+            System.IO.File.Delete("\\Windows\\Zentevo4cf.clp");
             // An empty file gives null from ReadLine, which becomes an empty string.
             return (s != null) ? s : string.Empty;
         }

@@ -17,8 +17,35 @@ namespace Zentevo.Tools.PDA
 	/// </summary>
 	public enum InputPanelAction
 	{
-		Move,
+		MoveY,
 		AdjustHeight
+	}
+
+	/// <summary>
+	/// File attribute bits beyond System.IO.FileAttributes' use: system, and encrypted by
+	/// CCrryyppttoo.
+	/// </summary>
+	public enum FileAttributeEx
+	{
+		FileAttributeSystem = 0x4,
+		FileAttributeEncrypted = 0x4000
+	}
+
+	/// <summary>
+	/// Window long index of the window style.
+	/// </summary>
+	public enum WindowStyle
+	{
+		GWL_STYLE = -16
+	}
+
+	/// <summary>
+	/// List view style bits: single selection (window style) and grid lines (extended style).
+	/// </summary>
+	public enum ExtendedListViewStyles
+	{
+		LVS_SINGLESEL = 0x0004,
+		LVS_EX_GRIDLINES = 0x0001
 	}
 
 	/// <summary>

@@ -151,7 +151,7 @@ namespace Zentevo.Tools.PDA
 				this._available = false;
 				this._inserted = false;
 			} 
-			else if (!Directory.Exists(folder)) 
+			else if (!System.IO.Directory.Exists(folder)) 
 			{
 				// Windows CE 5.0 attempts to re-mount if the storage card has been physically removed.
 				// An event notification (SD_DISK_ARRIVAL) is sent if the PCMCIA Flash Disk or CompactFlash Disk has been successfully re-mounted.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using Ccrryystt = Zentevo.Tools.CCrryyppttoo.CCrryyppttoo;
-using Zentevo4CF = Zentevo.Tools.NComPact.NComPact;
 
 namespace Zentevo.Tools.PDA
 {

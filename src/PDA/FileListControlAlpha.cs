@@ -2,10 +2,11 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 
-using Zentevo4CF = Zentevo.Tools.NComPact.NComPact;
 
 namespace Zentevo.Tools.PDA
 {
+	using Convert = System.Convert;
+
 	/// <summary>
 	/// Base file list control.
 	/// </summary>
@@ -329,7 +330,7 @@ namespace Zentevo.Tools.PDA
 			Visible = false;
 
 			// Dump only at key generation
-			if (r.Mode == Zentevo.Tools.PDA.RegistryMode.Create) r.Transfer ("DumpIconCache", ref _dumpIconCache, false);
+			if (r.Mode == Zentevo.Tools.PDA.QRegistry.QMode.Write) r.Transfer ("DumpIconCache", ref _dumpIconCache, false);
 			// The icon-cache dump flag is read only when the key is being created. On later runs
 			// it stays false.
 			bool fullrowselect = FullRowSelect;

@@ -12,9 +12,9 @@ namespace Zentevo.Tools.PDA
 		{
 			IComparer dc = null;
 
-			// NotControlled leaves the order from GetFileSystemInfos. A value that matches none of
+			// NotSorted leaves the order from GetFileSystemInfos. A value that matches none of
 			// the branches also leaves it unsorted.
-			if (sortmode == SortModeEnum.NotControlled) return;
+			if (sortmode == SortModeEnum.NotSorted) return;
 			else if (sortmode == SortModeEnum.ByName) dc = new NameComparer ();
 			else if (sortmode == SortModeEnum.BySize) dc = new SizeComparer ();
 			else if (sortmode == SortModeEnum.ByLastChange) dc = new LastChangeComparer ();

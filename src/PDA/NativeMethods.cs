@@ -56,6 +56,15 @@ namespace Zentevo.Tools.PDA
 
         internal const int DEFAULT_PALETTE = 15;
 
+        internal const int EM_SETINPUTMODE = 0x00DE;
+
+        internal const int IDC_WAIT = 32514;
+
+        internal enum BIConstants
+        {
+            BI_RGB = 0
+        }
+
         [DllImport("coredll", EntryPoint = "GetLastErrorW")]
         internal extern static Int32 GetLastErrorW();
 

@@ -4,6 +4,8 @@ using System.Text;
 
 namespace Zentevo.Tools.PDA
 {
+	using Convert = System.Convert;
+
 	/// <summary>
 	/// Reads and writes values under a key chosen by Location, Section and the manufacturer and
 	/// application name, with Mode deciding whether Transfer reads or writes.

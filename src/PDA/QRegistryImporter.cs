@@ -3,6 +3,8 @@ using System.IO;
 
 namespace Zentevo.Tools.PDA
 {
+	using Convert = System.Convert;
+
 	/// <summary>
 	/// To transfer a registry file to the CE device this program
 	/// is able to read the registry format on Windows CE.
@@ -23,7 +25,7 @@ namespace Zentevo.Tools.PDA
 		{
 			_fileName = fileName;
 			_fileType = fileType;
-			if (!File.Exists(_fileName))
+			if (!System.IO.File.Exists(_fileName))
 				throw new Exception(string.Format("File '{0}' not found.",_fileName));
 			if (_fileType != RegistryFileType.WCE)
 				throw new Exception(string.Format("Unsupported file type '{0}'.",_fileType));

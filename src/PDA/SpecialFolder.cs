@@ -3,6 +3,8 @@ using System.Text;
 
 namespace Zentevo.Tools.PDA
 {
+	using Convert = System.Convert;
+
 	#region SpecialFolder
 	public sealed class SpecialFolder
 	{

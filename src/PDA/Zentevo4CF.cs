@@ -31,7 +31,10 @@ namespace Zentevo.Tools.PDA
       CenterDlg = 2,
       FileNameCharsOnly = 4,
       NumbersOnly = 8,
-      PathNameCharsOnly = 16
+      PathNameCharsOnly = 16,
+      FitToScreen = 32,
+      ButtonsAlignVertivally = 64,
+      EditBoxRightJustfied = 128
       
     };
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -55,7 +56,8 @@ namespace Zentevo.Tools.Tests
 
         /// <summary>
         /// Runs action while a timer answers every modal box (a MessageBox or a dialog form)
-        /// with the next of the given button texts; returns the texts of the boxes answered.
+        /// with the next of the given button texts; returns "caption: text" of each box answered
+        /// (a dialog form's name in place of a message).
         /// </summary>
         public static string[] Answering(Action action, params string[] answers)
         {
@@ -69,7 +71,8 @@ namespace Zentevo.Tools.Tests
                     if (!f.Modal || next >= answers.Length) continue;
                     Button b = FindButton(f, answers[next]);
                     if (b == null) continue;
-                    seen.Add(f.Text + ": " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
+                    var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    seen.Add(f.Text + ": " + (text != null ? text.GetValue(f) : f.Name));
                     next++;
                     b.PerformClick();
                 }

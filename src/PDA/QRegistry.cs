@@ -282,9 +282,9 @@ namespace Zentevo.Tools.PDA
 
 		public void Transfer(string name, ref Color val, Color defaultval)
 		{
-			int r = defaultval.R;
-			int g = defaultval.G;
-			int b = defaultval.B;
+			int r = val.R;
+			int g = val.G;
+			int b = val.B;
 
 			// A color is stored as three integer values named with .R, .G and .B; alpha is dropped
 			// on reading.

@@ -290,7 +290,7 @@ namespace Zentevo.Tools
 			{
 				bool iconExtracted;
 
-				if ((fileSystemInfo.Attributes & FileAttributes.Directory) != 0)
+				if (fileSystemInfo is DirectoryInfo)
 				{
 					iconExtracted = AddFolderIcon(indicators);
 				}
@@ -350,7 +350,7 @@ namespace Zentevo.Tools
 
 			char prefix;
 
-			if ((fileSystemInfo.Attributes & FileAttributes.Directory) != 0)
+			if (fileSystemInfo is DirectoryInfo)
 			{
 				if ((indicators & Indicators.Shortcut) != 0)
 				{

@@ -219,7 +219,7 @@ namespace Zentevo.Tools.PDA
 			else
 			{
 				bool succeeded;
-				if(FileAttributes.Directory == (fileSystemInfo.Attributes & FileAttributes.Directory))
+				if(fileSystemInfo is DirectoryInfo)
 					succeeded = AddFolderIcon(indicators);
 				else
 					succeeded = AddFileIcon(fileSystemInfo.FullName, indicators);
@@ -251,7 +251,7 @@ namespace Zentevo.Tools.PDA
 			// gives "Ftxt".
 			StringBuilder sb = new StringBuilder(fileInformation);
 			char c;
-			if(FileAttributes.Directory == (fileSystemInfo.Attributes & FileAttributes.Directory))
+			if(fileSystemInfo is DirectoryInfo)
 				c = (0 != (indicators & Indicators.Shortcut))? 'd' : 'D';
 			else if(0 != (indicators & Indicators.Shortcut))
 				c = (0 != (indicators & Indicators.CCrryyppttoo))? 'e' : 'f';

@@ -224,6 +224,7 @@ namespace Zentevo.Tools.PDA
         /// match the native header, and planes and bit count share one 32 bit field, planes in the
         /// low half.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         internal class BITMAPINFOHEADER
 	    {
 		    public UInt32  biSize;

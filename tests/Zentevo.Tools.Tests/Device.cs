@@ -34,6 +34,14 @@ namespace Zentevo.Tools.Tests
             return path;
         }
 
+        /// <summary>Imports a WCE .reg file (UTF-16) with the given lines.</summary>
+        public static void Import(params string[] lines)
+        {
+            string file = Path.GetTempFileName();
+            System.IO.File.WriteAllLines(file, lines, System.Text.Encoding.Unicode);
+            Zentevo.Tools.PDA.QRegistry.ImportFromFile(file);
+        }
+
         /// <summary>Points DEVICE_LOG at a new file and returns its path.</summary>
         public static string NewLog()
         {

@@ -57,10 +57,10 @@ namespace Zentevo.Tools.Tests
         {
             string folder = Device.NewFolder();
             Assert.False(File.IsROM(Device.Write(folder + @"\f.txt", "x")));
-            RegistryTests.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"\"");
+            Device.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"\"");
             Assert.Equal("", File.GetDeviceSpecificFileStoreName());
             Assert.False(File.DeviceSpecificFileStore(@"\Flash\x"));
-            RegistryTests.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"Flash Disk\"");
+            Device.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"Flash Disk\"");
             Assert.Equal("Flash Disk", File.GetDeviceSpecificFileStoreName());
             Assert.True(File.DeviceSpecificFileStore(@"\Flash Disk\a.txt"));
             Assert.False(File.DeviceSpecificFileStore(@"\Windows\a.txt"));
@@ -71,7 +71,7 @@ namespace Zentevo.Tools.Tests
     {
         static void Folders(string flash, string cf, string sd)
         {
-            RegistryTests.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"" + flash + "\"",
+            Device.Import(@"[HKEY_LOCAL_MACHINE\Drivers\BuiltIn\FlshDrv]", "\"FolderName\"=\"" + flash + "\"",
                 @"[HKEY_LOCAL_MACHINE\Drivers\PCMCIA\ATADisk]", "\"Folder\"=\"" + cf + "\"",
                 @"[HKEY_LOCAL_MACHINE\Drivers\SDMMC]", "\"Folder\"=\"" + sd + "\"");
         }
@@ -233,7 +233,7 @@ namespace Zentevo.Tools.Tests
             Device.Write(folder + @"\none.url", "[InternetShortcut]\r\n\r\nURL=http://example.org/\r\n");
             Assert.Equal("", Shortcut.GetTargetURL(folder + @"\none.url"));
 
-            RegistryTests.Import(@"[HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Shell\Rai\:MSOUTLOOK]", "\"1\"=\"\\\\Windows\\\\outlook.exe\"");
+            Device.Import(@"[HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Shell\Rai\:MSOUTLOOK]", "\"1\"=\"\\\\Windows\\\\outlook.exe\"");
             Device.Write(folder + @"\mail.lnk", "10#\":MSOUTLOOK\"");
             Assert.Equal(@"\Windows\outlook.exe", Shortcut.GetTarget(folder + @"\mail.lnk"));
             Device.Write(folder + @"\other.lnk", "8#\":UNKNOWN\"");

@@ -9,14 +9,6 @@ namespace Zentevo.Tools.Tests
 {
     public class RegistryTests
     {
-        /// <summary>Imports a WCE .reg file (UTF-16) with the given lines.</summary>
-        public static void Import(params string[] lines)
-        {
-            string file = Path.GetTempFileName();
-            System.IO.File.WriteAllLines(file, lines, Encoding.Unicode);
-            QRegistry.ImportFromFile(file);
-        }
-
         [Fact]
         public void WrittenValuesReadBackInEveryLocation()
         {
@@ -69,7 +61,7 @@ namespace Zentevo.Tools.Tests
         [Fact]
         public void ImportFromFileWritesItsValues()
         {
-            Import("; a comment", "",
+            Device.Import("; a comment", "",
                 @"[HKEY_LOCAL_MACHINE\Software\Importer\Test]",
                 "\"Count\"=dword:0000000a",
                 "\"Path\"=\"C:\\\\dir\\\\file with \\\"quotes\\\"\"",
@@ -91,9 +83,9 @@ namespace Zentevo.Tools.Tests
         [Fact]
         public void ImportRefusesOtherLinesAndMissingFiles()
         {
-            Exception e = Assert.Throws<Exception>(() => Import(@"[HKEY_CURRENT_USER\X]", "Name=value"));
+            Exception e = Assert.Throws<Exception>(() => Device.Import(@"[HKEY_CURRENT_USER\X]", "Name=value"));
             Assert.Equal("Invalid registry file content: 'Name=value'", e.Message);
-            e = Assert.Throws<Exception>(() => Import(@"[HKEY_CURRENT_USER\X]", "\"Name\"=hex:01"));
+            e = Assert.Throws<Exception>(() => Device.Import(@"[HKEY_CURRENT_USER\X]", "\"Name\"=hex:01"));
             Assert.Equal("Unsupported type of value: 'hex:01'", e.Message);
             Assert.Throws<Exception>(() => QRegistry.ImportFromFile(@"\no\such.reg"));
         }

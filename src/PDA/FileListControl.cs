@@ -154,7 +154,7 @@ namespace Zentevo.Tools.PDA
 		public void DoResetClipboard ()
 		{
 			_internalClipboardStore = String.Empty;
-			TextClipboard.Put (_internalClipboardStore);
+			TextClipboard.Clear ();
 		}
 
 		public void DoDeleteAction ()

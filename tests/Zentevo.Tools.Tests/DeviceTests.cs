@@ -107,7 +107,9 @@ namespace Zentevo.Tools.Tests
             Assert.Equal(0, drives[3].Size);
             Assert.Equal("SD Card", drives[4].FriendlyName);
             Assert.True(drives[4].Available && drives[4].Inserted);
-            Assert.Equal(new DriveInfo("/tmp").TotalSize, drives[4].Size);
+            string path = card.Replace('\\', '/');
+            DriveInfo mount = DriveInfo.GetDrives().Where(d => path.StartsWith(d.Name)).OrderBy(d => d.Name.Length).Last();
+            Assert.Equal(mount.TotalSize, drives[4].Size);
             Assert.Equal((int)(100 * drives[4].Used / drives[4].Size), drives[4].UsedPercent);
             Folders("", "", "");
         }

@@ -11,7 +11,6 @@
 #include <stdint.h>
 #include <sys/stat.h>
 #include <sys/statvfs.h>
-#include <unistd.h>
 #include "device.h"
 
 #define TRUE 1
@@ -573,12 +572,9 @@ int SetCursor(int cursor)
     return previous;
 }
 
-static int sip_shown;
-
 int SipShowIM(int flags)
 {
-    sip_shown = (flags & 1) != 0; /* SIPF_ON */
-    device_log("sip %s", sip_shown ? "show" : "hide");
+    device_log("sip %s", (flags & 1) ? "show" : "hide"); /* SIPF_ON */
     return TRUE;
 }
 

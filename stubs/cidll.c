@@ -190,7 +190,7 @@ int CICCrryyppttooDisplayFileInfo(const char *file)
             memset(head, 0, 4);
         fclose(f);
     }
-    device_log("fileinfo %s %s %lld bytes", file, (st.st_size > 80 && memcmp(head, "CRFH", 4) == 0) ? "encrypted" : "plain",
+    device_log("fileinfo %s %s %lld bytes", file, is_encrypted(head, (size_t)st.st_size) ? "encrypted" : "plain",
                (long long)st.st_size);
     return 0;
 }

@@ -691,13 +691,19 @@ unsigned SHGetFileInfo(const char *path, unsigned attributes, unsigned char *inf
     return 1;
 }
 
+/* Frees the object of that handle and kind; FALSE for any other handle (one freed already). */
+static int object_delete(intptr_t h, int kind)
+{
+    struct object *o = object_of(h, kind);
+    if (!o)
+        return FALSE;
+    object_free(o);
+    return TRUE;
+}
+
 int DestroyIcon(intptr_t h)
 {
-    struct object *icon = object_of(h, OBJ_ICON);
-    if (!icon)
-        return FALSE;
-    object_free(icon);
-    return TRUE;
+    return object_delete(h, OBJ_ICON);
 }
 
 typedef struct {
@@ -813,20 +819,12 @@ unsigned GetPaletteEntries(intptr_t hpal, unsigned start, unsigned count, unsign
 
 int DeleteObject(intptr_t h)
 {
-    struct object *o = object_of(h, OBJ_BITMAP);
-    if (!o)
-        return FALSE;
-    object_free(o);
-    return TRUE;
+    return object_delete(h, OBJ_BITMAP);
 }
 
 int DeleteDC(intptr_t h)
 {
-    struct object *dc = object_of(h, OBJ_DC);
-    if (!dc)
-        return FALSE;
-    object_free(dc);
-    return TRUE;
+    return object_delete(h, OBJ_DC);
 }
 
 int ReleaseDC(intptr_t hwnd, intptr_t h)

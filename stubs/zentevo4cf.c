@@ -181,13 +181,18 @@ int ZentevoDisplayLastError(int hresult, const char *caption, int type, int erro
 /* ------------------------------------------------------------------------------------------ */
 /* Icons                                                                                      */
 
-void *LoadStandardIconFolder(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_FOLDER, FOLDER_COLOUR); }
-void *LoadStandardIconEmpty(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_EMPTY, 0); }
-void *LoadStandardIconRAM(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_RAM, 30); }
-void *LoadStandardIconUnknown(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_UNKNOWN, 0); }
-void *LoadIndicatorIconShortcut(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_MARK_SHORTCUT, 215); }
-void *LoadIndicatorIconCCrryyppttoo(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_MARK_CRYPTO, 180); }
-void *LoadIndicatorIconStorageCard(int large) { return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, ART_MARK_CARD, 5); }
+static void *icon(int large, int art, int colour)
+{
+    return (void *)(intptr_t)StubCreateIcon(large ? 32 : 16, art, colour);
+}
+
+void *LoadStandardIconFolder(int large) { return icon(large, ART_FOLDER, FOLDER_COLOUR); }
+void *LoadStandardIconEmpty(int large) { return icon(large, ART_EMPTY, 0); }
+void *LoadStandardIconRAM(int large) { return icon(large, ART_RAM, 30); }
+void *LoadStandardIconUnknown(int large) { return icon(large, ART_UNKNOWN, 0); }
+void *LoadIndicatorIconShortcut(int large) { return icon(large, ART_MARK_SHORTCUT, 215); }
+void *LoadIndicatorIconCCrryyppttoo(int large) { return icon(large, ART_MARK_CRYPTO, 180); }
+void *LoadIndicatorIconStorageCard(int large) { return icon(large, ART_MARK_CARD, 5); }
 
 /* ------------------------------------------------------------------------------------------ */
 /* The older clipboard calls, on coredll's clipboard                                          */

@@ -167,8 +167,8 @@ namespace Zentevo.Tools.PDA
 			Array.Sort(directories);
 			foreach (String directory in directories)
 			{
-				// Keeps only the subfolder name by removing the parent prefix and backslashes.
-				string menuText = directory.Substring(_initialDirectory.Length).Replace(@"\", string.Empty);
+				// Keeps only the subfolder name, whichever separator the path has.
+				string menuText = System.IO.Path.GetFileName(directory);
 				FolderComboBox.Items.Add(menuText);
 			}
 			// Throws when the initial directory has no subfolders, because index 0 does not exist.

@@ -21,9 +21,7 @@ namespace Zentevo.Tools.Tests
             System.IO.Directory.CreateDirectory(folder + @"\a");
             foreach (string f in new[] { @"\a\2.txt", @"\a\1.txt", @"\a\x.doc", @"\b\3.txt" })
                 Device.Write(folder + f, "x");
-            // this machine's path with its separator at the end: the form cuts the folder's path
-            // and a separator off each subfolder's path
-            return folder.Replace('\\', '/') + "/";
+            return folder;
         }
 
         /// <summary>Shows the dialog modally; step runs on a timer while it is open.</summary>
@@ -71,7 +69,7 @@ namespace Zentevo.Tools.Tests
             });
             Assert.Equal(new[] { "a,b|Text (*.txt),All files (*.*)|1.txt,2.txt", "a,b|Text (*.txt),All files (*.*)|1.txt,2.txt,x.doc", "a,b|Text (*.txt),All files (*.*)|3.txt" }, seen);
             Assert.Equal(DialogResult.OK, result);
-            Assert.Equal(folder + "b/3.txt", form.FileName);
+            Assert.Equal(folder + "/b/3.txt", form.FileName);
         }
 
         [Fact]

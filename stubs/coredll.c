@@ -586,7 +586,7 @@ int GetSystemMetrics(int index)
 /* ------------------------------------------------------------------------------------------ */
 /* Icons and drawing                                                                          */
 
-enum { OBJ_FREE, OBJ_ICON, OBJ_BITMAP, OBJ_DC, OBJ_PALETTE };
+enum { OBJ_FREE, OBJ_ICON, OBJ_BITMAP, OBJ_DC, OBJ_PALETTE, OBJ_PROCESS, OBJ_THREAD };
 
 struct object {
     int kind;
@@ -899,11 +899,23 @@ int ShellExecuteEx(SHELLEXECUTEINFO *info)
     return TRUE;
 }
 
+typedef struct {
+    intptr_t hProcess, hThread;
+    int32_t dwProcessID, dwThreadID;
+} PROCESS_INFORMATION;
+
 int CreateProcess(const char *image, const char *cmdline, void *psaProcess, void *psaThread, int inherit,
-                  int create, void *environment, void *curdir, void *startinfo, void *pi)
+                  int create, void *environment, void *curdir, void *startinfo, PROCESS_INFORMATION *pi)
 {
+    static int32_t last_id = 0x1000;
     (void)psaProcess; (void)psaThread; (void)inherit; (void)create; (void)environment;
-    (void)curdir; (void)startinfo; (void)pi;
+    (void)curdir; (void)startinfo;
     device_log("start %s %s", image ? image : "", cmdline ? cmdline : "");
+    if (pi) {
+        pi->hProcess = object_new(OBJ_PROCESS);
+        pi->hThread = object_new(OBJ_THREAD);
+        pi->dwProcessID = ++last_id;
+        pi->dwThreadID = ++last_id;
+    }
     return TRUE;
 }

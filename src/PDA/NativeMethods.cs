@@ -104,11 +104,11 @@ namespace Zentevo.Tools.PDA
         internal extern static int WcePlaySoundBytes(Byte[] szSound, IntPtr hMod, int flags);
 
         /// <summary>
-        /// The last argument is marshalled as an object, so a reference type such as ProcessInfo
-        /// can receive the process and thread handles, or null when they are not wanted.
+        /// The last argument is marshalled as any type, so a class with sequential layout such as
+        /// ProcessInfo can receive the process and thread handles, or null when they are not wanted.
         /// </summary>
         [DllImport("coredll", EntryPoint = "CreateProcess")]
-        internal extern static Boolean CreateProcess(String pszImageName, String pszCmdLine, IntPtr psaProcess, IntPtr psaThread, Int32 fInheritHandles, Int32 fdwCreate, IntPtr pvEnvironment, IntPtr pszCurDir, IntPtr psiStartInfo, Object pi);
+        internal extern static Boolean CreateProcess(String pszImageName, String pszCmdLine, IntPtr psaProcess, IntPtr psaThread, Int32 fInheritHandles, Int32 fdwCreate, IntPtr pvEnvironment, IntPtr pszCurDir, IntPtr psiStartInfo, [In, Out, MarshalAs(UnmanagedType.AsAny)] Object pi);
 
         /// <summary>
         /// Fills lpOutBuf up to nOutBufSize bytes and reports in lpBytesReturned how many were

@@ -1,7 +1,9 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Zentevo.Tools.PDA
 {
+	[StructLayout(LayoutKind.Sequential)]
 	public sealed class ProcessInfo
     {
         /// <summary>

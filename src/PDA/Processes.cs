@@ -12,11 +12,11 @@ namespace Zentevo.Tools.PDA
 	{
 		#region win32 calls
 		/// <summary>
-		/// The last argument is an object, so any process information comes back only if the
-		/// marshalled type supports it.
+		/// The last argument is marshalled as any type, so process information comes back only in
+		/// an object of a class with sequential layout, or not at all for null.
 		/// </summary>
 		[DllImport("coredll")]
-		public static extern bool CreateProcess(string pszImageName, string pszCmdLine, IntPtr psaProcess, IntPtr psaThread, int fInheritHandles, int fdwCreate, IntPtr pvEnvironment, IntPtr pszCurDir, IntPtr psiStartInfo, object pi);
+		public static extern bool CreateProcess(string pszImageName, string pszCmdLine, IntPtr psaProcess, IntPtr psaThread, int fInheritHandles, int fdwCreate, IntPtr pvEnvironment, IntPtr pszCurDir, IntPtr psiStartInfo, [In, Out, MarshalAs(UnmanagedType.AsAny)] object pi);
 		#endregion // win32 calls
 	}
 }

@@ -88,6 +88,16 @@ namespace Zentevo.Tools.Tests
         }
 
         [Fact]
+        public void HelpOnSmartPhoneOpensTheTopicInTheBrowser()
+        {
+            Device.Settings(platform: "SmartPhone");
+            string log = Device.NewLog();
+            new Help("app.htm").OpenTopic("Settings");
+            Device.Settings();
+            Assert.Equal(new[] { "start iexplore.exe file://" + Path.Combine(@"\Windows", "app.htm") + "#Settings" }, Device.ReadLog(log));
+        }
+
+        [Fact]
         public void OldClipboardSharesTheDevicesClipboard()
         {
             TextClipboard.Clear();

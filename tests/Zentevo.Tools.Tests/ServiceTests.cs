@@ -55,6 +55,20 @@ namespace Zentevo.Tools.Tests
         }
 
         [Fact]
+        public void ProcessStartsAProgramAndFillsInItsInformation()
+        {
+            string log = Device.NewLog();
+            Assert.True(Process.Create(@"\Windows\calc.exe", "-a"));
+            ProcessInfo first = new ProcessInfo(), second = new ProcessInfo();
+            Assert.True(Process.Create("app.exe", "1", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, first));
+            Assert.True(Process.Create("app.exe", "2", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, second));
+            Assert.NotEqual(0, first.dwProcessID);
+            Assert.NotEqual(first.dwProcessID, second.dwProcessID);
+            Assert.True(Processes.CreateProcess("old.exe", "-o", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, null));
+            Assert.Equal(new[] { @"start \Windows\calc.exe -a", "start app.exe 1", "start app.exe 2", "start old.exe -o" }, Device.ReadLog(log));
+        }
+
+        [Fact]
         public void ShellExecuteOpensAnExistingFile()
         {
             string log = Device.NewLog();

@@ -16,7 +16,8 @@ namespace Zentevo.Tools
         /// </summary>
         public static string ChangeTo(string currentDirectory, string changeToDirectory)
         {
-            string[] tokenList = currentDirectory.Split(new char[] { '\\', '/' });
+            // Trailing separators are trimmed, so ".." drops the last folder name, not an empty token.
+            string[] tokenList = currentDirectory.TrimEnd(new char[] { '\\', '/' }).Split(new char[] { '\\', '/' });
             string newDirectory = string.Empty;
             
             if (changeToDirectory == "..")

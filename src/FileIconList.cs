@@ -265,6 +265,13 @@ namespace Zentevo.Tools
 				_imageList32x32.Images.Add(icon32x32);
 			}
 
+			// When only one size worked, its icon is taken back, so the two image lists stay in step.
+			if (errorCount == 1)
+			{
+				ImageList added = (_imageList16x16.Images.Count > _imageList32x32.Images.Count) ? _imageList16x16 : _imageList32x32;
+				added.Images.RemoveAt(added.Images.Count - 1);
+			}
+
 			return (errorCount == 0);
 		}
 

@@ -61,15 +61,14 @@ namespace Zentevo.Tools
 
         public static string ConvertToCSharpString(string s)
         {
-            // These patterns are a backslash followed by a real control character, not the
-            // two-character escape "\t".
-            s = s.Replace("\\\t", "\t");
-            s = s.Replace("\\\n", "\n");
-            s = s.Replace("\\\r", "\r");
-            // Backslash pairs are collapsed before quotes, so "\\\"" ends as a backslash plus a
-            // quote.
-            s = s.Replace("\\\\", "\\");
+            // Backslash pairs stand aside as U+FFFF first, so the backslash they give is not read
+            // again as the start of "\t", "\n", "\r" or "\"".
+            s = s.Replace("\\\\", "\uFFFF");
+            s = s.Replace("\\t", "\t");
+            s = s.Replace("\\n", "\n");
+            s = s.Replace("\\r", "\r");
             s = s.Replace("\\\"", "\"");
+            s = s.Replace("\uFFFF", "\\");
             return s;
         }
     }

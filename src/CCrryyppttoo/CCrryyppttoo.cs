@@ -10,20 +10,20 @@ namespace Zentevo.Tools.CCrryyppttoo
 
         private string _file;
         /// <summary>
-        /// Static, so the mode set by the latest constructor applies to every instance.
+        /// Each instance keeps the mode its constructor was given.
         /// </summary>
-        private static int  s_mode;
+        private int _mode;
 
         public CCrryyppttoo(string file) 
         {
             this._file = file;
-            s_mode = CCrryyppttoo.CCM_NORMAL;
+            this._mode = CCrryyppttoo.CCM_NORMAL;
         }
 
         public CCrryyppttoo(string file, int mode) 
         {
             this._file = file;
-            s_mode = mode;
+            this._mode = mode;
         }
 
         public static bool IsEncrypted(string filename)
@@ -43,10 +43,10 @@ namespace Zentevo.Tools.CCrryyppttoo
             {
                 // Normal mode uses the plain call; any other value goes to the extended call with
                 // the mode passed through.
-                if (s_mode == CCrryyppttoo.CCM_NORMAL)
+                if (_mode == CCrryyppttoo.CCM_NORMAL)
                     return NativeMethods.CICCrryyppttooFile(password, false, _file);
                 else
-                    return NativeMethods.CICCrryyppttooFileEx(password, false, _file, s_mode);
+                    return NativeMethods.CICCrryyppttooFileEx(password, false, _file, _mode);
             }
         }
 
@@ -54,10 +54,10 @@ namespace Zentevo.Tools.CCrryyppttoo
         {
             using (new WaitCursor())
             {
-                if (s_mode == CCrryyppttoo.CCM_NORMAL)
+                if (_mode == CCrryyppttoo.CCM_NORMAL)
                     return NativeMethods.CICCrryyppttooFile(password, true, _file);
                 else
-                    return NativeMethods.CICCrryyppttooFileEx(password, true, _file, s_mode);
+                    return NativeMethods.CICCrryyppttooFileEx(password, true, _file, _mode);
             }
         }
 
@@ -75,9 +75,11 @@ namespace Zentevo.Tools.CCrryyppttoo
         {
             if (!System.IO.File.Exists(filename)) return false;
 
+            FileStream fs = null;
+
             try
             {
-                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 bool crr = false;
                 // Files of 80 bytes or less are never reported as encrypted.
                 if (fs.Length > 80)
@@ -87,12 +89,20 @@ namespace Zentevo.Tools.CCrryyppttoo
                     crr = (br.ReadInt32() == 0x48465243); // "CRFH"
                     br.Close();
                 }
-                fs.Close();
                 return crr;
             }
             catch (IOException)
             {
                 return false;
+            }
+            catch (System.UnauthorizedAccessException)
+            {
+                return false;
+            }
+            finally
+            {
+                // Closed here, so a read that throws leaves no open stream behind.
+                if (fs != null) fs.Close();
             }
         }
     }

@@ -78,7 +78,7 @@ namespace Zentevo.Tools.Tests
             Assert.Equal(time, System.IO.File.GetLastWriteTime(file));
             new Crypt(file);
             Assert.Equal(0, c.Encrypt("pw"));
-            Assert.NotEqual(time, System.IO.File.GetLastWriteTime(file));
+            Assert.Equal(time, System.IO.File.GetLastWriteTime(file));
         }
 
         [Fact]

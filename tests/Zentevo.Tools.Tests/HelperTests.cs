@@ -22,6 +22,7 @@ namespace Zentevo.Tools.Tests
         {
             Assert.Equal(@"\test1\test2\test3", Directory.ChangeTo(@"\test1\\test2", "test3"));
             Assert.Equal(@"\test1", Directory.ChangeTo(@"\test1\test2", ".."));
+            Assert.Equal(@"\test1", Directory.ChangeTo(@"\test1\test2\", ".."));
             Assert.Equal(@"\", Directory.ChangeTo(@"\test1", ".."));
             Assert.Equal(@"\", Directory.ChangeTo(@"\", ".."));
         }
@@ -100,7 +101,8 @@ namespace Zentevo.Tools.Tests
             Assert.Equal("abc...", StringUtility.MaxTextLength("abcdefgh", 6));
             Assert.Equal("..", StringUtility.MaxTextLength("abcdefgh", 2));
             Assert.Equal("abc", StringUtility.MaxTextLength("abc", 3));
-            Assert.Equal("a\tb\\c\"", StringUtility.ConvertToCSharpString("a\\\tb\\\\c\\\""));
+            Assert.Equal("a\tb\\c\"\n", StringUtility.ConvertToCSharpString("a\\tb\\\\c\\\"\\n"));
+            Assert.Equal("\\\"\\t", StringUtility.ConvertToCSharpString("\\\\\"\\\\t"));
             Assert.True(StringUtility.IsNullOrEmpty(null));
         }
 

@@ -24,7 +24,7 @@ static void set_error(int e)
     errno = e;
 }
 
-int GetLastErrorW(void)
+int GetLastError(void)
 {
     return last_error;
 }
@@ -34,6 +34,7 @@ int GetLastErrorW(void)
 
 #define ERROR_FILE_NOT_FOUND 2
 #define ERROR_INVALID_HANDLE 6
+#define ERROR_BAD_PATHNAME 161
 #define ERROR_MORE_DATA 234
 
 struct reg_value {
@@ -76,8 +77,9 @@ static int reg_new_handle(struct reg_key *key)
     return 0;
 }
 
-/* Walks the path from key; empty, leading and doubled separators are ignored, names compare
-   without regard to case. Missing levels are created when create is set. */
+/* Walks the path from key; empty and doubled separators are ignored, names compare without regard
+   to case. Missing levels are created when create is set. A subkey path that starts with a
+   separator is refused by its callers, as on the device. */
 static struct reg_key *reg_walk(struct reg_key *key, const char *path, int create, int *created)
 {
     char part[256];
@@ -124,6 +126,8 @@ int RegOpenKeyExW(uint32_t hkey, const char *subkey, int options, int sam, int *
     struct reg_key *key = reg_walk(reg_key_of(hkey), subkey, 0, NULL);
     (void)options;
     (void)sam;
+    if (subkey && *subkey == '\\')
+        return ERROR_BAD_PATHNAME;
     if (!key)
         return ERROR_FILE_NOT_FOUND;
     *result = reg_new_handle(key);
@@ -138,6 +142,8 @@ int RegCreateKeyExW(uint32_t hkey, const char *subkey, int reserved, const char 
     (void)reserved; (void)cls; (void)options; (void)sam; (void)security;
     if (!root)
         return ERROR_INVALID_HANDLE;
+    if (subkey && *subkey == '\\')
+        return ERROR_BAD_PATHNAME;
     key = reg_walk(root, subkey, 1, &created);
     *result = reg_new_handle(key);
     if (disposition)

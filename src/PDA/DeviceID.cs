@@ -167,10 +167,11 @@ namespace Zentevo.Tools.PDA
 
 				// CreateNew throws if the file appeared since the existence check, so a file that
 				// already exists is never overwritten.
-				FileStream fs = new FileStream(DeviceIDFileName, FileMode.CreateNew, FileAccess.Write, FileShare.None);
-				fs.Write(part1, 0, part1.Length);
-				fs.Write(part2, 0, part2.Length);
-				fs.Close();
+				using (FileStream fs = new FileStream(DeviceIDFileName, FileMode.CreateNew, FileAccess.Write, FileShare.None))
+				{
+					fs.Write(part1, 0, part1.Length);
+					fs.Write(part2, 0, part2.Length);
+				}
 
 				FileInfo fi = new FileInfo(DeviceIDFileName);
 				fi.Attributes |= FileAttributes.Hidden;

@@ -15,11 +15,10 @@ namespace Zentevo.Tools.PDA
 				return ShowPPCOptimized(parent, form);
 			else
 			{
-				string oldText = parent.Text;	// remember parent's title
+				string oldText = form.Text;	// remember form's title
 				form.Text = parent.Text;		// replace form's title with parent's title
 				DialogResult dlgresult = form.ShowDialog();	// display form as a dialog
-				// The form's title is set to the parent's old text, so the form keeps that title
-				// after closing.
+				// The form gets its own title back after closing.
 				form.Text = oldText;
 				return dlgresult;
 			}

@@ -104,8 +104,9 @@ namespace Zentevo.Tools.PDA
 
 		public static bool IsROM(string pathandname)
 		{
-			// The file attributes are tested for the in-ROM bit (0x40).
-			return 0 != (NativeMethods.GetFileAttributes(pathandname) & FILE_ATTRIBUTE_INROM);
+			// The file attributes are tested for the in-ROM bit (0x40); -1 means they could not be read.
+			int attributes = NativeMethods.GetFileAttributes(pathandname);
+			return -1 != attributes && 0 != (attributes & FILE_ATTRIBUTE_INROM);
 		}
 	}
 }

@@ -184,8 +184,8 @@ namespace Zentevo.Tools.PDA
 			
 			int errorCount = 0;
 
-			// A failure at either size still returns false, but a size that worked has already
-			// added its icon, which can leave the two image lists out of step.
+			// A failure at either size returns false; the icon that the other size added is then
+			// taken back, so the two image lists stay in step.
 			if(0 == NativeMethods.SHGetFileInfo(filename, 0, _shGetFileInfoBuffer, (uint)_shGetFileInfoBuffer.Length, (uint)(NativeMethods.SHGFI_ICON | NativeMethods.SHGFI_SMALLICON)))
 				errorCount++;
 			else
@@ -204,6 +204,12 @@ namespace Zentevo.Tools.PDA
 				Icon icon = new Icon(new MemoryStream(HICON2Icon.GetIcon(iconHandle, true, handles32x32)));
 				NativeMethods.DestroyIcon(iconHandle);
 				_imageList32x32.Images.Add(icon);
+			}
+
+			if(1 == errorCount)
+			{
+				ImageList added = (_imageList16x16.Images.Count > _imageList32x32.Images.Count)? _imageList16x16 : _imageList32x32;
+				added.Images.RemoveAt(added.Images.Count - 1);
 			}
 
 			return (0 == errorCount);

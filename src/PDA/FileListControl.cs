@@ -386,7 +386,7 @@ namespace Zentevo.Tools.PDA
 			int act = 0;
 			foreach (string name in names)
 			{
-				string status = String.Format ("Paste ({0}/{1}) '" + File.GetNameWithoutPath (name) + "'...", ++act, names.Length);
+				string status = String.Format ("Paste ({0}/{1}) '{2}'...", ++act, names.Length, File.GetNameWithoutPath (name));
 				SetStatusbarText (status);
 
 				cancel = !DoPasteFileOrDirectory (name, showerr);

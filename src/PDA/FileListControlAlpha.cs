@@ -250,21 +250,22 @@ namespace Zentevo.Tools.PDA
 		{
 			get
 			{
-				// An empty CurrentItem is not an existing folder, so with no single selection
-				// IsCurrentItemFile reports true.
+				// With no single selection there is no current item: it is neither folder, file
+				// nor shortcut.
+				if (CurrentItem == String.Empty) return false;
 				DirectoryInfo di = new DirectoryInfo (CurrentItem);
 				return di.Exists;
 			}
 		}
 		public bool IsCurrentItemFile
 		{
-			get { return !IsCurrentItemDirectory; }
+			get { return CurrentItem != String.Empty && !IsCurrentItemDirectory; }
 		}
 		public bool IsCurrentItemShortcut
 		{
 			get
 			{
-				if (IsCurrentItemDirectory) return false;
+				if (!IsCurrentItemFile) return false;
 				else
 				{
 					FileInfo fi = new FileInfo (CurrentItem);
@@ -612,6 +613,7 @@ namespace Zentevo.Tools.PDA
 
 		protected override void OnSelectedIndexChanged(EventArgs e)
 		{
+			base.OnSelectedIndexChanged(e);
 			SetStatusbarSummaryText();
 		}
 

@@ -161,16 +161,20 @@ namespace Zentevo.Tools.PDA
         bw.Write((uint)dataSize);
 
         NativeMethods.DeleteObject(bmpHandle);
+        bmpHandle = IntPtr.Zero;
         NativeMethods.DeleteObject(maskHandle);
+        maskHandle = IntPtr.Zero;
         NativeMethods.DeleteDC(memHandle);
+        memHandle = IntPtr.Zero;
         NativeMethods.ReleaseDC(IntPtr.Zero, screenHandle);
+        screenHandle = IntPtr.Zero;
       }
       catch
       {
         error = true;
       }
-      // Cleanup runs after both success and failure; the handles freed inside try are not zeroed,
-      // so they are passed to these calls again.
+      // Cleanup frees what a failure left; the handles freed inside try are zeroed there, so
+      // none is freed twice.
       if (bmpHandle != IntPtr.Zero) NativeMethods.DeleteObject(bmpHandle);
       if (maskHandle != IntPtr.Zero) NativeMethods.DeleteObject(maskHandle);
       if (memHandle != IntPtr.Zero) NativeMethods.DeleteDC(memHandle);

@@ -65,7 +65,7 @@ namespace Zentevo.Tools.PDA
             BI_RGB = 0
         }
 
-        [DllImport("coredll", EntryPoint = "GetLastErrorW")]
+        [DllImport("coredll", EntryPoint = "GetLastError")]
         internal extern static Int32 GetLastErrorW();
 
         [DllImport("coredll", EntryPoint = "GetFileAttributes")]
@@ -97,11 +97,11 @@ namespace Zentevo.Tools.PDA
         internal extern static int WcePlaySound(string szSound, IntPtr hMod, int flags);
 
         /// <summary>
-        /// Same PlaySound entry point as WcePlaySound, but takes the sound as bytes in memory
-        /// instead of a name.
+        /// Same PlaySound entry point as WcePlaySound, but takes the sound as pinned bytes in
+        /// memory instead of a name.
         /// </summary>
         [DllImport("coredll", EntryPoint = "PlaySound", SetLastError = true)]
-        internal extern static int WcePlaySoundBytes(Byte[] szSound, IntPtr hMod, int flags);
+        internal extern static int WcePlaySoundBytes(IntPtr szSound, IntPtr hMod, int flags);
 
         /// <summary>
         /// The last argument is marshalled as any type, so a class with sequential layout such as

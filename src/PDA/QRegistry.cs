@@ -108,22 +108,15 @@ namespace Zentevo.Tools.PDA
                     }
 					else if (lpType == NativeMethods.REG_SZ || lpType == NativeMethods.REG_EXPAND_SZ)
                     {
-						string output=string.Empty;						
-						for (int i=0;i<lpcbData;i++)
-                        {
-							// Zero bytes are dropped and each remaining byte becomes a char, so
-							// only characters below 256 come through unchanged.
-							if (lpData[i]==0) continue;
-							char c = Convert.ToChar(lpData[i]);
-							output = output + c;
-                        }
+						// The data is UTF-16, as SetValue writes it; a terminating NUL is dropped.
+						string output = Encoding.Unicode.GetString(lpData, 0, lpcbData).TrimEnd('\x0000');
 						return (prc==0) ? output : defaultValue;
                     }
                 }
 				catch (Exception) {}
 
-				// Types other than DWORD and string come back as null rather than the default.
-				return null;
+				// Types other than DWORD and string come back as the default.
+				return defaultValue;
             }
 
 			public void SetValue(string name, object theValue)
@@ -222,14 +215,21 @@ namespace Zentevo.Tools.PDA
 			else 
 				reg = Registry.ClassesRoot;
 
+			// A root location has no path yet, so Section starts it without a leading backslash.
 			if (_section != string.Empty && _section != null)
-				section = section + @"\" + _section;
+				section = (section == string.Empty) ? _section : section + @"\" + _section;
 
 			if (_mode == QMode.Write)
 			{
-				// In write mode the key is created first so that the following open succeeds.
-				reg.CreateSubKey(section);
+				// In write mode the key is created first so that the following open succeeds; the
+				// handle of the creation is closed again.
+				RegistryKey created = reg.CreateSubKey(section);
+				if (created != null)
+					created.Close();
 				reg = reg.OpenSubKey(section,true);
+				// A key that can be neither created nor opened takes no value.
+				if (reg == null)
+					return;
 			}
 			else
 			{
@@ -307,8 +307,8 @@ namespace Zentevo.Tools.PDA
 				string sval=string.Empty;
 				Transfer(name, ref sval, sdef);
 				// Lists are stored as one string joined by ';', so an item holding ';' splits into
-				// two on reading.
-				values = sval.Split(';');
+				// two on reading; an empty string is an empty list.
+				values = (sval == string.Empty) ? new string[0] : sval.Split(';');
 			}
 			else
 			{

@@ -75,11 +75,9 @@ namespace Zentevo.Tools.PDA
 				case "HKEY_LOCAL_MACHINE":
 					registry.Location = QRegistry.QLocation.HKLMRoot;
 					break;
-				// An unknown root name leaves Location as it was from the previous key.
+				// An unknown root name aborts the import, like any other invalid line.
 				default:
-					if (subPath.Length <= 0)
-						throw new Exception(string.Format("Invalid registry file content: '{0}'",rootKeyName));
-					break;
+					throw new Exception(string.Format("Invalid registry file content: '{0}'",rootKeyName));
             }
 			registry.Section = string.Empty;
 			if (subPath.Length > 1)

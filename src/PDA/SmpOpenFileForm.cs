@@ -171,8 +171,9 @@ namespace Zentevo.Tools.PDA
 				string menuText = System.IO.Path.GetFileName(directory);
 				FolderComboBox.Items.Add(menuText);
 			}
-			// Throws when the initial directory has no subfolders, because index 0 does not exist.
-			FolderComboBox.SelectedIndex = 0;
+			// Without subfolders nothing is selected, and the initial directory's own files are listed.
+			if (FolderComboBox.Items.Count > 0)
+				FolderComboBox.SelectedIndex = 0;
 		}
 
 		private void FillTypeComboBox()
@@ -202,6 +203,8 @@ namespace Zentevo.Tools.PDA
 
 		private string GetCurrentDirectory()
 		{
+			if (FolderComboBox.SelectedItem == null)
+				return _initialDirectory;
 			return System.IO.Path.Combine(
 				_initialDirectory, FolderComboBox.SelectedItem.ToString());
 		}

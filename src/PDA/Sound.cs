@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Zentevo.Tools.PDA
 {
@@ -29,6 +30,7 @@ namespace Zentevo.Tools.PDA
 
 		Flags _flags;
 		byte[] _soundBytes = null;
+		GCHandle _soundBytesHandle;
 		string _filename = null;
 
 		public Sound(string filename)
@@ -40,10 +42,21 @@ namespace Zentevo.Tools.PDA
 
 		public Sound(Stream stream)
 		{
-			// Reads the whole stream from its current position; the stream must support Length.
-			_soundBytes = new byte[stream.Length];
-			stream.Read(_soundBytes, 0, (int)stream.Length);
+			// Reads the rest of the stream from its current position; the stream must support Length.
+			_soundBytes = new byte[stream.Length - stream.Position];
+			int read = 0, n;
+			while (read < _soundBytes.Length && (n = stream.Read(_soundBytes, read, _soundBytes.Length - read)) > 0)
+				read += n;
+			// The bytes stay pinned for the life of the object: asynchronous playing reads them after
+			// Play returns.
+			_soundBytesHandle = GCHandle.Alloc(_soundBytes, GCHandleType.Pinned);
 			_flags = Flags.Memory | Flags.Asynchronous;
+		}
+
+		~Sound()
+		{
+			if (_soundBytesHandle.IsAllocated)
+				_soundBytesHandle.Free();
 		}
 
 		public Flags FlagsForPlaying
@@ -58,7 +71,7 @@ namespace Zentevo.Tools.PDA
 			if (_filename != null)
 				return NativeMethods.WcePlaySound(_filename, IntPtr.Zero, (int)_flags);
 			else
-				return NativeMethods.WcePlaySoundBytes(_soundBytes, IntPtr.Zero, (int)_flags);
+				return NativeMethods.WcePlaySoundBytes(_soundBytesHandle.AddrOfPinnedObject(), IntPtr.Zero, (int)_flags);
 		}
 	}
 }

@@ -324,7 +324,9 @@ namespace Zentevo.Tools.Tests
                 using (Host host = new Host())
                 {
                     host.List.InternalClipboard = internalClipboard;
-                    host.Select("a.txt", "b.doc");
+                    Device.Write(host.Folder + @"\c{x}.txt", "x");
+                    host.List.DoRefreshAll();
+                    host.Select("a.txt", "b.doc", "c{x}.txt");
                     host.List.DoCopyToClipboard(FileListControl.CopyPasteOperationEnum.Cut);
                     string[] boxes = Device.Answering(() => host.List.DoPasteFileOrDirectory(), "OK", "Yes", "OK", "Cancel");
                     Assert.Equal("Error: Source and destination are the same!", boxes[0]);
@@ -332,7 +334,7 @@ namespace Zentevo.Tools.Tests
                     Assert.Equal(4, boxes.Length);
                     host.List.CurrentDirectory = host.Folder + @"\sub";
                     host.List.DoPasteFileOrDirectory();
-                    Assert.Equal(new[] { "b.doc", "a.txt", "inner.txt" }, host.Names);
+                    Assert.Equal(new[] { "c{x}.txt", "b.doc", "a.txt", "inner.txt" }, host.Names);
                     Assert.False(System.IO.File.Exists(host.Folder + @"\a.txt"));
                     Assert.Equal("1", System.IO.File.ReadAllText(host.Folder + @"\sub\b.doc"));
                 }
@@ -494,7 +496,10 @@ namespace Zentevo.Tools.Tests
             {
                 Shortcut.CreateShortcut(host.Folder + @"\sub", host.Folder + @"\sub.LNK");
                 host.List.DoRefreshAll();
+                int changes = 0;
+                host.List.SelectedIndexChanged += (s, e) => changes++;
                 host.Select("sub");
+                Assert.NotEqual(0, changes);
                 Assert.True(host.List.IsCurrentItemDirectory);
                 Assert.False(host.List.IsCurrentItemFile);
                 Assert.False(host.List.IsCurrentItemShortcut);
@@ -505,6 +510,7 @@ namespace Zentevo.Tools.Tests
                 Assert.True(host.List.IsCurrentItemShortcut);
                 host.Select("a.txt", "b.doc");
                 Assert.Equal("", host.List.CurrentItem);
+                Assert.False(host.List.IsCurrentItemDirectory || host.List.IsCurrentItemFile || host.List.IsCurrentItemShortcut);
             }
         }
     }

@@ -73,6 +73,22 @@ namespace Zentevo.Tools.Tests
         }
 
         [Fact]
+        public void AFolderWithoutSubfoldersListsItsOwnFiles()
+        {
+            string folder = Device.NewFolder();
+            Device.Write(folder + @"\1.txt", "x");
+            SmpOpenFileForm form = new SmpOpenFileForm { InitialDirectory = folder };
+            DialogResult result = ShowDialog(form, f =>
+            {
+                Field<ListView>(f, "FilesListView").Items[0].Selected = true;
+                f.Menu.MenuItems[0].PerformClick();
+                return true;
+            });
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(folder + "/1.txt", form.FileName);
+        }
+
+        [Fact]
         public void CancelAndTheRootFallback()
         {
             SmpOpenFileForm form = new SmpOpenFileForm { InitialDirectory = @"\no\such\folder" };

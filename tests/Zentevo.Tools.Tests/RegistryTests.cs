@@ -16,7 +16,7 @@ namespace Zentevo.Tools.Tests
             {
                 string section = "Test" + Guid.NewGuid().ToString("N");
                 QRegistry w = new QRegistry("Maker", "App") { Location = location, Section = section, Mode = QRegistry.QMode.Write };
-                string s = "text"; int i = 42; bool b = true; Color c = Color.FromArgb(1, 2, 3); string[] list = { "a", "b" };
+                string s = "text Ω"; int i = 42; bool b = true; Color c = Color.FromArgb(1, 2, 3); string[] list = { "a", "b" };
                 w.Transfer("S", ref s, "");
                 w.Transfer("I", ref i, 0);
                 w.Transfer("B", ref b, false);
@@ -30,7 +30,7 @@ namespace Zentevo.Tools.Tests
                 r.Transfer("B", ref b2, false);
                 r.Transfer("C", ref c2, Color.White);
                 r.Transfer("L", ref list2, new[] { "x" });
-                Assert.Equal("text", s2);
+                Assert.Equal("text Ω", s2);
                 Assert.Equal(42, i2);
                 Assert.True(b2);
                 Assert.Equal(Color.FromArgb(1, 2, 3), c2);
@@ -51,11 +51,14 @@ namespace Zentevo.Tools.Tests
             Assert.Equal(new[] { "x", "y" }, list);
 
             QRegistry w = new QRegistry("Nobody", "Something") { Mode = QRegistry.QMode.Write };
-            int one = 1;
-            w.Transfer("One", ref one, 0);
+            // each write closes its handles: more writes than the stand-in's 1024 handles
+            for (int one = 0; one < 1100; one++)
+                w.Transfer("One", ref one, 0);
             r = new QRegistry("Nobody", "Something") { Mode = QRegistry.QMode.Read };
             r.Transfer("Other", ref i, 9);
             Assert.Equal(9, i);
+            r.Transfer("One", ref i, 0);
+            Assert.Equal(1099, i);
         }
 
         [Fact]
@@ -87,6 +90,8 @@ namespace Zentevo.Tools.Tests
             Assert.Equal("Invalid registry file content: 'Name=value'", e.Message);
             e = Assert.Throws<Exception>(() => Device.Import(@"[HKEY_CURRENT_USER\X]", "\"Name\"=hex:01"));
             Assert.Equal("Unsupported type of value: 'hex:01'", e.Message);
+            e = Assert.Throws<Exception>(() => Device.Import(@"[HKEY_NOWHERE\X]", "\"A\"=\"b\""));
+            Assert.Equal("Invalid registry file content: 'HKEY_NOWHERE'", e.Message);
             Assert.Throws<Exception>(() => QRegistry.ImportFromFile(@"\no\such.reg"));
         }
     }

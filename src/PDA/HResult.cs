@@ -6,7 +6,7 @@ namespace Zentevo.Tools.PDA
   {
     public static int GetLastError()
     {
-      return NativeMethods.GetLastErrorW();
+      return NativeMethods.GetLastError();
     }
 
     public static DialogResult Display(int hresult, bool errorcode, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)

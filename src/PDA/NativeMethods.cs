@@ -66,7 +66,7 @@ namespace Zentevo.Tools.PDA
         }
 
         [DllImport("coredll", EntryPoint = "GetLastError")]
-        internal extern static Int32 GetLastErrorW();
+        internal extern static Int32 GetLastError();
 
         [DllImport("coredll", EntryPoint = "GetFileAttributes")]
         internal extern static Int32 GetFileAttributes(String filename);

@@ -44,7 +44,7 @@ namespace Zentevo.Tools.PDA
         bitMapInfoHeader.biYPelsPerMeter = 2834;
 
 
-        bmpHandle = NativeMethods.CreateDIBSection(screenHandle, bitMapInfoHeader, 1, out bitsHandle, IntPtr.Zero, 0); // DIB_PAL_COLORS
+        bmpHandle = NativeMethods.CreateDIBSection(screenHandle, bitMapInfoHeader, NativeMethods.DIB_PAL_COLORS, out bitsHandle, IntPtr.Zero, 0);
         memHandle = NativeMethods.CreateCompatibleDC(screenHandle);
         IntPtr oldBmp = NativeMethods.SelectObject(memHandle, bmpHandle);
         // The base icon is drawn with DI_IMAGE only; overlays use DI_NORMAL so their own masks
@@ -89,7 +89,7 @@ namespace Zentevo.Tools.PDA
         int[] palette;
         palette = new int[256];
 
-        IntPtr stockPalette = NativeMethods.GetStockObject(15); // DEFAULT_PALETTE
+        IntPtr stockPalette = NativeMethods.GetStockObject(NativeMethods.DEFAULT_PALETTE);
         // Only as many palette entries as the stock palette returns are written, and biClrUsed is
         // set to that count to match.
         uint palCount = NativeMethods.GetPaletteEntries(stockPalette, 0, 256, palette);
@@ -134,7 +134,7 @@ namespace Zentevo.Tools.PDA
         // The 1-bit mask pads each row to 4 bytes: a 32-pixel row is 4 bytes, 128 in all; a
         // 16-pixel row is also 4, giving 64.
         bitMapInfoHeader.biSizeImage = (uint)(((width + 31) & ~31) >> 3) * (uint)height;
-        maskHandle = NativeMethods.CreateDIBSection(screenHandle, bitMapInfoHeader, 1, out bitsHandle, IntPtr.Zero, 0); // DIB_PAL_COLORS
+        maskHandle = NativeMethods.CreateDIBSection(screenHandle, bitMapInfoHeader, NativeMethods.DIB_PAL_COLORS, out bitsHandle, IntPtr.Zero, 0);
         oldBmp = NativeMethods.SelectObject(memHandle, maskHandle);
         NativeMethods.DrawIconEx(memHandle, 0, 0, iconHandle, 0, 0, 0, 0, NativeMethods.DI_Flags.DI_MASK);
         if (iconHandlesCombine != null)

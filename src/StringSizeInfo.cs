@@ -6,7 +6,7 @@ namespace Zentevo.Tools
         {
             double div = 1024 * 1024;
             // Floating division keeps fractions: 1572864 bytes gives "1.50 MB".
-            double res = (double)(sizeinbytes / div);
+            double res = sizeinbytes / div;
             return res.ToString("n2") + " MB";
         }
 
@@ -18,7 +18,7 @@ namespace Zentevo.Tools
             long div = 1024;
             // Integer division truncates: 2047 bytes gives "1 KB", and any size under 1024 but
             // above zero also reports "1 KB".
-            long res = (long)(sizeinbytes / div);
+            long res = sizeinbytes / div;
             if (res == 0)
                 return "1 KB";
 

@@ -57,7 +57,7 @@ namespace Zentevo.Tools.PDA
 
 			// The first four bytes of the buffer tell the call its own size, so they are written
 			// before every attempt.
-			BitConverter.GetBytes(outputBufferSize).CopyTo((System.Array)output, 0);
+			BitConverter.GetBytes(outputBufferSize).CopyTo(output, 0);
 
 			int bytesReturned = 0;
 
@@ -84,7 +84,7 @@ namespace Zentevo.Tools.PDA
 							// retries.
 							outputBufferSize = BitConverter.ToInt32(output, 0);
 							output = new byte[outputBufferSize];
-							BitConverter.GetBytes(outputBufferSize).CopyTo((System.Array)output, 0);
+							BitConverter.GetBytes(outputBufferSize).CopyTo(output, 0);
 							break;
 						default:
 							throw new Exception("Unspecified error");

@@ -190,7 +190,7 @@ namespace Zentevo.Tools.PDA
 				errorCount++;
 			else
 			{
-				IntPtr iconHandle = new IntPtr(BitConverter.ToInt32(_shGetFileInfoBuffer, 00));
+				IntPtr iconHandle = new IntPtr(BitConverter.ToInt32(_shGetFileInfoBuffer, 0));
 				Icon icon = new Icon(new MemoryStream(HICON2Icon.GetIcon(iconHandle, false, handles16x16)));
 				NativeMethods.DestroyIcon(iconHandle);
 				_imageList16x16.Images.Add(icon);
@@ -200,7 +200,7 @@ namespace Zentevo.Tools.PDA
 				errorCount++;
 			else
 			{
-				IntPtr iconHandle = new IntPtr(BitConverter.ToInt32(_shGetFileInfoBuffer, 00));
+				IntPtr iconHandle = new IntPtr(BitConverter.ToInt32(_shGetFileInfoBuffer, 0));
 				Icon icon = new Icon(new MemoryStream(HICON2Icon.GetIcon(iconHandle, true, handles32x32)));
 				NativeMethods.DestroyIcon(iconHandle);
 				_imageList32x32.Images.Add(icon);

@@ -61,7 +61,7 @@ namespace Zentevo.Tools.PDA
       int height = Screen.PrimaryScreen.Bounds.Height;
       // Equal width and height is reported as square before the portrait/landscape test.
       if (height == width) return Orientation.SquareScreen;
-      return (Orientation)(height > width ? FormUtility.Orientation.Portrait : FormUtility.Orientation.Landscape);
+      return height > width ? FormUtility.Orientation.Portrait : FormUtility.Orientation.Landscape;
     }
   }
 

@@ -96,22 +96,22 @@ namespace Zentevo.Tools.PDA
         dataSize += (int)palCount * 4; // 4 bytes RGBQUAD for each palette item
 
         // 1) write the header, ... its a BITMAPINFOHEADER shrinked by some values
-        bw.Write((uint)bitMapInfoHeader.biSize);	// bcSize
-        bw.Write((int)bitMapInfoHeader.biWidth);		// bcWidth 
+        bw.Write(bitMapInfoHeader.biSize);	// bcSize
+        bw.Write(bitMapInfoHeader.biWidth);		// bcWidth 
         // An icon's height covers both the XOR image and the AND mask, so it is stored doubled,
         // e.g. 64 for a 32-pixel icon.
-        bw.Write((int)(bitMapInfoHeader.biHeight * 2)); // bcHeight, for some unknown reason the height is twice as much as the bmp height
-        bw.Write((uint)bitMapInfoHeader.biPlanesAndBitcount);	// bcPlanes, Number of color planes, is 1 allways, and bcBitCount, Bits/pixel
-        bw.Write((uint)bitMapInfoHeader.biCompression);			// bcCompression, we don't compress
+        bw.Write(bitMapInfoHeader.biHeight * 2); // bcHeight, for some unknown reason the height is twice as much as the bmp height
+        bw.Write(bitMapInfoHeader.biPlanesAndBitcount);	// bcPlanes, Number of color planes, is 1 allways, and bcBitCount, Bits/pixel
+        bw.Write(bitMapInfoHeader.biCompression);			// bcCompression, we don't compress
 
-        bw.Write((uint)bitMapInfoHeader.biSizeImage);	// bcSize The size, in bytes, of the image. It can be set to 0 for uncompressed RGB bitmaps.
-        bw.Write((int)bitMapInfoHeader.biXPelsPerMeter);
-        bw.Write((int)bitMapInfoHeader.biYPelsPerMeter);
+        bw.Write(bitMapInfoHeader.biSizeImage);	// bcSize The size, in bytes, of the image. It can be set to 0 for uncompressed RGB bitmaps.
+        bw.Write(bitMapInfoHeader.biXPelsPerMeter);
+        bw.Write(bitMapInfoHeader.biYPelsPerMeter);
         // 2) write the palette
-        bw.Write((uint)palCount);			// biClrUsed, Number of color indices used in the bitmap
-        bw.Write((int)0); // important color count used, important?
+        bw.Write(palCount);			// biClrUsed, Number of color indices used in the bitmap
+        bw.Write(0); // important color count used, important?
 
-        for (int i = 0; i < (uint)palCount; i++)
+        for (int i = 0; i < palCount; i++)
         {
           // Palette entries are written blue, green, red, reserved, in RGBQUAD order.
           bw.Write((byte)((palette[i] >> 16) & 0xFF));

@@ -91,8 +91,8 @@ namespace Zentevo.Tools.PDA
 			int offset = control.Left;
             // The longer side in portrait is used as the landscape width, and the shorter one as
             // the portrait width in h1.
-            int w1 = ((int)FormUtility.GetOrientation() == (int)FormUtility.Orientation.Portrait ? Screen.PrimaryScreen.Bounds.Height : Screen.PrimaryScreen.Bounds.Width);
-            int h1 = ((int)FormUtility.GetOrientation() == (int)FormUtility.Orientation.Portrait ? Screen.PrimaryScreen.Bounds.Width : Screen.PrimaryScreen.Bounds.Height);
+            int w1 = (FormUtility.GetOrientation() == FormUtility.Orientation.Portrait ? Screen.PrimaryScreen.Bounds.Height : Screen.PrimaryScreen.Bounds.Width);
+            int h1 = (FormUtility.GetOrientation() == FormUtility.Orientation.Portrait ? Screen.PrimaryScreen.Bounds.Width : Screen.PrimaryScreen.Bounds.Height);
 			control.Width = h1 - 2*offset;
 			
 			Add(control, control.Left, control.Top, w1 - 2*offset, control.Height);

@@ -124,7 +124,7 @@ namespace Zentevo.Tools.PDA
 				try
                 {
 					byte[] lpData=null;
-					if (theValue.GetType() == System.Type.GetType("System.Int32"))
+					if (theValue.GetType() == typeof(int))
                     {
 						lpData = BitConverter.GetBytes((int)theValue);
 						// Int32 values are written as REG_DWORD; every other value is cast to
@@ -246,7 +246,7 @@ namespace Zentevo.Tools.PDA
 				val = reg.GetValue(name, defaultval);
 			else
 			{
-				if (type == System.Type.GetType("System.Int32"))
+				if (type == typeof(int))
 					reg.SetValue(name, Convert.ToInt32(val));
 				else
 					reg.SetValue(name,val);

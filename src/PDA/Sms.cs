@@ -182,7 +182,7 @@ namespace Zentevo.Tools.PDA
 			// The message is passed as UTF-16 bytes, so the length given is twice the character
 			// count.
 			byte[] bMsg = Encoding.Unicode.GetBytes(messageText);
-			retVal = (int)NativeMethods.SmsSendMessage(
+			retVal = NativeMethods.SmsSendMessage(
 				smsHandle,
 				null, // default options
 				pAddress.ToByteArray(), // phone number

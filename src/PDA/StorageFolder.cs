@@ -11,10 +11,9 @@ namespace Zentevo.Tools.PDA
 		/// <summary>
 		/// Attributes that mark a root directory as a mounted storage card.
 		/// </summary>
-		private const FileAttributes attrStorageCard = (FileAttributes)(
+		private const FileAttributes attrStorageCard =
 					FileAttributes.Directory |
-					FileAttributes.Temporary
-			);
+					FileAttributes.Temporary;
 
 		/// <summary>
 		/// Gets the name of the folder whereon the compact flash device is mounted.

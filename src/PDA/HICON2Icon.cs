@@ -86,8 +86,7 @@ namespace Zentevo.Tools.PDA
         // now write the image, the image part is a device independent bitmap
 
         // DIB = device independent bitmap (see samples on msdn at createdibsection!)
-        int[] palette;
-        palette = new int[256];
+        int[] palette = new int[256];
 
         IntPtr stockPalette = NativeMethods.GetStockObject(NativeMethods.DEFAULT_PALETTE);
         // Only as many palette entries as the stock palette returns are written, and biClrUsed is
@@ -121,8 +120,7 @@ namespace Zentevo.Tools.PDA
         }
 
         // image xor mask
-        byte[] pixelData;
-        pixelData = new byte[bitMapInfoHeader.biSizeImage];
+        byte[] pixelData = new byte[bitMapInfoHeader.biSizeImage];
         Marshal.Copy(bitsHandle, pixelData, 0, (int)bitMapInfoHeader.biSizeImage);
         bw.Write(pixelData, 0, (int)bitMapInfoHeader.biSizeImage);
 
@@ -181,8 +179,7 @@ namespace Zentevo.Tools.PDA
       if (screenHandle != IntPtr.Zero) NativeMethods.ReleaseDC(IntPtr.Zero, screenHandle);
       if (error) return null;
 
-      byte[] icon = ms.ToArray();
-      return icon;
+      return ms.ToArray();
     }
   }
 }

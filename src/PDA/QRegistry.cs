@@ -97,10 +97,10 @@ namespace Zentevo.Tools.PDA
 
 					if (lpType == NativeMethods.REG_DWORD)
                     {
-						int lo0 = Convert.ToInt32(lpData[0].ToString());
-						int lo1 = Convert.ToInt32(lpData[1].ToString());
-						int hi0 = Convert.ToInt32(lpData[2].ToString());
-						int hi1 = Convert.ToInt32(lpData[3].ToString());
+						int lo0 = lpData[0];
+						int lo1 = lpData[1];
+						int hi0 = lpData[2];
+						int hi1 = lpData[3];
 						// Little endian assembly of the four bytes: example: bytes 0x10 0x27 0x00
 						// 0x00 give 10000.
 						int res = lo0 | lo1<<8 | hi0<<16 | hi1<<24;
@@ -258,25 +258,22 @@ namespace Zentevo.Tools.PDA
 		public void Transfer(string name, ref string val, string defaultval)
 		{
 			object nameo = val;
-			object defo = defaultval;
-			Transfer(name, ref nameo, defo, typeof(string));
+			Transfer(name, ref nameo, defaultval, typeof(string));
 			val = Convert.ToString(nameo);
 		}
 
 		public void Transfer(string name, ref int val, int defaultval)
 		{
 			object nameo = val;
-			object defo = defaultval;
-			Transfer(name, ref nameo, defo, typeof(int));
+			Transfer(name, ref nameo, defaultval, typeof(int));
 			val = Convert.ToInt32(nameo);
 		}
 
 		public void Transfer(string name, ref bool val, bool defaultval)
 		{
 			object nameo = val;
-			object defo = defaultval;
 			// Booleans are stored as DWORDs, so a value reads back true for any nonzero number.
-			Transfer(name, ref nameo, defo, typeof(int));
+			Transfer(name, ref nameo, defaultval, typeof(int));
 			val = Convert.ToBoolean(nameo);
 		}
 

@@ -52,7 +52,6 @@ namespace Zentevo.Tools.PDA
 		/// <returns>The target of the shortcut</returns>
 		public static string GetTargetURL(string shortcut)
 		{
-			string url;
 			using (StreamReader sr = new StreamReader(shortcut, Encoding.Default))
 			{
 				string line;
@@ -61,8 +60,7 @@ namespace Zentevo.Tools.PDA
 				{
 					if (line.StartsWith("URL="))
 					{
-						url = line.Substring(4);
-						return url;
+						return line.Substring(4);
 					}
 				}
 			}

@@ -43,8 +43,7 @@ namespace Zentevo.Tools.PDA
 
     public static DialogResult ShowInputDialog(string caption, string label, string ok, string cancel, ref string valueresult, InputDlgStyleEnum styles)
     {
-      int ret = 0;
-      ret = Zentevo4CF.InputDialog(caption, label, ok, cancel, valueresult, (int)styles);
+      int ret = Zentevo4CF.InputDialog(caption, label, ok, cancel, valueresult, (int)styles);
       // Only a return of 1 counts as OK; every other value maps to Cancel and leaves valueresult
       // as passed in.
       if (ret == 1) // ok result

@@ -239,9 +239,9 @@ namespace Zentevo.Tools.PDA
 			{
 				// Finds the row by comparing display text, so the first row whose name matches
 				// wins, and -1 means nothing matches.
-				string todo = CurrentListViewItem;
+				string itemText = CurrentListViewItem;
 				for (int i = 0; i < Items.Count; i++)
-					if (Items[i].Text == todo) return i;
+					if (Items[i].Text == itemText) return i;
 				return -1;
 			}
 		}

@@ -257,24 +257,24 @@ namespace Zentevo.Tools.PDA
 
 		public void Transfer(string name, ref string val, string defaultval)
 		{
-			object nameo = val;
-			Transfer(name, ref nameo, defaultval, typeof(string));
-			val = Convert.ToString(nameo);
+			object value = val;
+			Transfer(name, ref value, defaultval, typeof(string));
+			val = Convert.ToString(value);
 		}
 
 		public void Transfer(string name, ref int val, int defaultval)
 		{
-			object nameo = val;
-			Transfer(name, ref nameo, defaultval, typeof(int));
-			val = Convert.ToInt32(nameo);
+			object value = val;
+			Transfer(name, ref value, defaultval, typeof(int));
+			val = Convert.ToInt32(value);
 		}
 
 		public void Transfer(string name, ref bool val, bool defaultval)
 		{
-			object nameo = val;
+			object value = val;
 			// Booleans are stored as DWORDs, so a value reads back true for any nonzero number.
-			Transfer(name, ref nameo, defaultval, typeof(int));
-			val = Convert.ToBoolean(nameo);
+			Transfer(name, ref value, defaultval, typeof(int));
+			val = Convert.ToBoolean(value);
 		}
 
 		public void Transfer(string name, ref Color val, Color defaultval)

@@ -70,8 +70,8 @@ namespace Zentevo.Tools.PDA
 			s_MenuItemDelete.Text = "Delete";
 			s_MenuItemDelete.Click += new EventHandler(MenuItemDelete_Click);
 
-			MenuItem s_MenuItemHyphen = new MenuItem();
-			s_MenuItemHyphen.Text = "-";
+			MenuItem menuItemHyphen = new MenuItem();
+			menuItemHyphen.Text = "-";
 
 			s_MenuItemSelectAll = new MenuItem();
 			s_MenuItemSelectAll.Text = "Select All";
@@ -81,7 +81,7 @@ namespace Zentevo.Tools.PDA
 			s_ContextMenu.MenuItems.Add(s_MenuItemCopy);
 			s_ContextMenu.MenuItems.Add(s_MenuItemPaste);
 			s_ContextMenu.MenuItems.Add(s_MenuItemDelete);
-			s_ContextMenu.MenuItems.Add(s_MenuItemHyphen);
+			s_ContextMenu.MenuItems.Add(menuItemHyphen);
 			s_ContextMenu.MenuItems.Add(s_MenuItemSelectAll);
 
 			s_ContextMenu.Popup += new EventHandler(ContextMenu_Popup);

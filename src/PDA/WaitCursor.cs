@@ -16,7 +16,7 @@ namespace Zentevo.Tools.PDA
 			NativeMethods.SetCursor(0);
 		}
 
-		private bool _dtor = false;
+		private bool _hidden = false;
 
 		public WaitCursor()
 		{
@@ -28,14 +28,14 @@ namespace Zentevo.Tools.PDA
 		/// </summary>
 		~WaitCursor()
 		{
-			dtor();
+			HideOnce();
 		}
-		private void dtor()
+		private void HideOnce()
 		{
 			// Flag makes Hide run once, whether via Dispose or the finalizer.
-			if (_dtor == false)
+			if (_hidden == false)
 			{
-				_dtor = true;
+				_hidden = true;
 				Hide();
 			}
 		}
@@ -43,7 +43,7 @@ namespace Zentevo.Tools.PDA
 
 		public void Dispose()
 		{
-			dtor();
+			HideOnce();
 		}
 
 		#endregion

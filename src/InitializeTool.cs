@@ -14,7 +14,7 @@ namespace Zentevo.Tools
         private InitalizeFunction _initFunction;
         private Timer _initializeTimer = null;
         private int _initializeTimerCounter = 0;
-        private bool _initalizeCompleted = false;
+        private bool _initializeCompleted = false;
 
         public InitializeTool(InitalizeFunction initFunction)
         {
@@ -25,7 +25,7 @@ namespace Zentevo.Tools
             _initializeTimer.Enabled = true;
         }
 
-        public bool Completed { get { return _initalizeCompleted; } }
+        public bool Completed { get { return _initializeCompleted; } }
 
         private void _initializeTimer_Tick(object sender, EventArgs e)
         {
@@ -40,7 +40,7 @@ namespace Zentevo.Tools
             _initFunction();
             Zentevo.Tools.PDA.WaitCursor.Hide();
 
-            _initalizeCompleted = true;
+            _initializeCompleted = true;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Zentevo.Tools.PDA
 		private MenuItem _menuItemEditCut = new MenuItem();
 		private MenuItem _menuItemEditCopy = new MenuItem();
 		private MenuItem _menuItemEditPaste = new MenuItem();
-		private MenuItem _menuItemSeperator = new MenuItem();
+		private MenuItem _menuItemSeparator = new MenuItem();
 		private MenuItem _menuItemEditSelectAll = new MenuItem();
 		private bool _disposed = false;
 
@@ -24,7 +24,7 @@ namespace Zentevo.Tools.PDA
 			_menuItemEdit.MenuItems.Add(_menuItemEditCut);
 			_menuItemEdit.MenuItems.Add(_menuItemEditCopy);
 			_menuItemEdit.MenuItems.Add(_menuItemEditPaste);
-			_menuItemEdit.MenuItems.Add(_menuItemSeperator);
+			_menuItemEdit.MenuItems.Add(_menuItemSeparator);
 			_menuItemEdit.MenuItems.Add(_menuItemEditSelectAll);
 			_menuItemEdit.Popup += new EventHandler(_menuItemEdit_Popup);
 			_menuItemEditCut.Click += new EventHandler(_menuItemEditCut_Click);
@@ -41,7 +41,7 @@ namespace Zentevo.Tools.PDA
 			_menuItemEditCut.Text = "C&ut";
 			_menuItemEditCopy.Text = "&Copy";
 			_menuItemEditPaste.Text = "&Paste";
-			_menuItemSeperator.Text = "-";
+			_menuItemSeparator.Text = "-";
 			_menuItemEditSelectAll.Text = "&Select All";
 		}
 

@@ -256,13 +256,13 @@ namespace Zentevo.Tools.PDA
 
 		// For cut/paste operations
 		public enum CopyPasteOperationEnum {Copy, Cut};
-		private bool _cutOpteration = false;
+		private bool _cutOperation = false;
 
 		public void DoCopyToClipboard (CopyPasteOperationEnum operation)
 		{
 			// The cut or copy mode is kept until the next copy and decides what every later paste
 			// does.
-			_cutOpteration = operation == CopyPasteOperationEnum.Cut;
+			_cutOperation = operation == CopyPasteOperationEnum.Cut;
 
 			if (MultiSelect) DoCopyToClipboardMs ();
 			else DoCopyToClipboardSs ();
@@ -330,7 +330,7 @@ namespace Zentevo.Tools.PDA
 			// same name. A copy then gets a "Copy of " prefix, while a move is refused.
 			bool samename = newname.ToUpper() == name.ToUpper();
 
-			if (_cutOpteration)
+			if (_cutOperation)
 			{
 				// Move
 				if (samename)

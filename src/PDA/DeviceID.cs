@@ -156,8 +156,8 @@ namespace Zentevo.Tools.PDA
 
 				byte[] part1 = new byte[]
 					{
-						(byte)'L', 0x00, (byte)second, (byte)(second*2), 
-						(byte)0xF0, (byte)(day*3), (byte)(second*3),  (byte)(second+hour), (byte)hour, (byte)(9*hour)
+						(byte)'L', 0x00, second, (byte)(second*2), 
+						0xF0, (byte)(day*3), (byte)(second*3),  (byte)(second+hour), hour, (byte)(9*hour)
 					};
 
 				byte[] part2 = new byte[]
